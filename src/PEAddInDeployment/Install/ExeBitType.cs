@@ -1,0 +1,11 @@
+namespace PEAddInDeployment.Install
+{
+    internal enum ExeBitType
+    {
+        Bit32 = 0,
+
+        Bit64,
+
+        Others
+    }
+}
