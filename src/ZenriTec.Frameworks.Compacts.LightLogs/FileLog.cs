@@ -1,4 +1,4 @@
-using PEAddInDeployment.Compacts.Utilities;
+using ZenriTec.Frameworks.Compacts.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Text;

@@ -201,7 +201,7 @@ namespace PEAddInDeployment.Install
             {
                 ImageFileMachine ifm = ImageFileMachine.I386;
                 if (GetExePeKind(officeExePath, out ifm))
-                    return ifm == ImageFileMachine.I386 ? ExeBitType.OfficeExe32 : ExeBitType.OfficeExe64;
+                    return ifm == ImageFileMachine.I386 ? ExeBitType.Bit32 : ExeBitType.Bit64;
             }
 
             return ExeBitType.Others;
