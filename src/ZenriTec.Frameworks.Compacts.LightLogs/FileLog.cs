@@ -50,7 +50,7 @@ namespace ZenriTec.Frameworks.Compacts.LightLogs
             WriteToFile(builder.ToString(), GetFilePath());
         }
 
-        public void Flush()
+        public override void Flush()
         {
             if (queue.Count > 0)
             {
