@@ -36,9 +36,14 @@ namespace PEAddInDeployment.Tests
             return new FileLogConfig { Folder = Path.Combine(folder, name), RawMessage = raw, Buffer = buffer, Level = level };
         }
 
+        private string LogFile(string name)
+        {
+            return Path.Combine(folder, name, DateTime.Now.ToString("yyyyMMdd") + ".log");
+        }
+
         private string Read(string name)
         {
-            var file = Path.Combine(folder, name, DateTime.Now.ToString("yyyyMMdd") + ".log");
+            var file = LogFile(name);
             return File.Exists(file) ? Encoding.Unicode.GetString(File.ReadAllBytes(file)).TrimStart('\uFEFF') : null;
         }
 
@@ -47,8 +52,7 @@ namespace PEAddInDeployment.Tests
         {
             var log = CreateFileLog(Config("a"));
             log.I("tag", "first");
-            var file = Path.Combine(folder, "a", DateTime.Now.ToString("yyyyMMdd") + ".log");
-            Assert.Equal(Encoding.Unicode.GetPreamble().Concat(Encoding.Unicode.GetBytes("first" + NL)), File.ReadAllBytes(file));
+            Assert.Equal(Encoding.Unicode.GetPreamble().Concat(Encoding.Unicode.GetBytes("first" + NL)), File.ReadAllBytes(LogFile("a")));
 
             var buffered = CreateFileLog(Config("b", buffer: 3));
             buffered.I("tag", "1");
