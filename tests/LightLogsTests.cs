@@ -122,6 +122,7 @@ namespace PEAddInDeployment.Tests
         {
             Assert.Equal("text", LogStringFormatter.Render("text"));
             Assert.Equal("Name=a|Count=2", LogStringFormatter.Render(new { Name = "a", Count = 2 }));
+            Assert.Equal("Capacity=4|Count=2", LogStringFormatter.Render(new List<int> { 1, 2 }));
             Assert.Equal("k1=v1|k2=", LogStringFormatter.Render(new Dictionary<string, string> { { "k1", "v1" }, { "k2", null } }));
             Assert.Equal("k1=1|k2=", LogStringFormatter.Render(new Dictionary<string, object> { { "k1", 1 }, { "k2", null } }));
 

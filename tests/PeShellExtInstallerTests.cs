@@ -94,6 +94,39 @@ namespace PEAddInDeployment.Tests
             Assert.Equal(AddInDlls.OrderBy(o => o), Directory.GetFiles(InstallHelper.PeAddinsSetupDir).Select(Path.GetFileName).OrderBy(o => o));
         }
 
+        private class StepsInstaller : Installbase
+        {
+            private readonly bool afterInstall;
+
+            public StepsInstaller(bool afterInstall)
+            {
+                this.afterInstall = afterInstall;
+                AddinParams = new PeShellExtParams();
+            }
+
+            public override bool Ready()
+            {
+                return true;
+            }
+
+            protected override bool InstallFun()
+            {
+                return true;
+            }
+
+            protected override bool AfterInstall()
+            {
+                return afterInstall;
+            }
+        }
+
+        [Fact]
+        public void InstallFailsWhenAfterInstallFails()
+        {
+            Assert.True(new StepsInstaller(true).Install());
+            Assert.False(new StepsInstaller(false).Install());
+        }
+
         [Fact]
         public void ReadyNeedsEveryDllInTheSetupFolder()
         {

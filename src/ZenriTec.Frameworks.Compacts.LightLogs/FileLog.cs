@@ -105,7 +105,10 @@ namespace ZenriTec.Frameworks.Compacts.LightLogs
                 return;
             }
             cachebuffer = bufferCount;
-            TryFlush();
+            lock (queueLock)
+            {
+                TryFlush();
+            }
         }
 
         #region æä»¶è·¯å¾å¤ç

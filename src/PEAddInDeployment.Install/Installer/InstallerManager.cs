@@ -50,7 +50,7 @@ namespace PEAddInDeployment.Install.Installer
 
         private bool Install()
         {
-            var needRestart = true;
+            var needRestart = false;
             try
             {
                 if (!OsParams.IsValidEnvironment)
@@ -74,7 +74,10 @@ namespace PEAddInDeployment.Install.Installer
                     installHelper.KillProcess(explorerPath);
 
                     InstallHelper.UpdateAddinsSetupDir();
-                    CopyAddinFolderToSetupPath();
+                    if (!CopyAddinFolderToSetupPath())
+                    {
+                        return false;
+                    }
                 }
 
                 Logger.Instance.W("InstallerManager.Install() ", "allInstaller count = " + allInstaller.Count);
@@ -162,13 +165,18 @@ namespace PEAddInDeployment.Install.Installer
 
             bool result = true;
 
-            foreach (var installer in dictInstaller.Values)
+            try
             {
-                var res = installer.UnInstall();
-                result &= res;
+                foreach (var installer in dictInstaller.Values)
+                {
+                    var res = installer.UnInstall();
+                    result &= res;
+                }
             }
-
-            installHelper.StartProcess(explorerPath);
+            finally
+            {
+                installHelper.StartProcess(explorerPath);
+            }
 
             return result;
         }

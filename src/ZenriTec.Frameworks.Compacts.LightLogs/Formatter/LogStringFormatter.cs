@@ -39,11 +39,14 @@ namespace ZenriTec.Frameworks.Compacts.LightLogs.Formatter
         private static ILogStringFormatter CreateSingleton<T>() where T : class, ILogStringFormatter,new()
         {
             Type type = typeof(T);
-            if (!mapper.ContainsKey(type))
+            lock (mapper)
             {
-                mapper[type] = new T();
+                if (!mapper.ContainsKey(type))
+                {
+                    mapper[type] = new T();
+                }
+                return mapper[type];
             }
-            return mapper[type];
         }
     }
 }

@@ -54,11 +54,14 @@ namespace ZenriTec.Frameworks.Compacts.LightLogs.Formatter
             {
                 return null;
             }
-            if (!propsCache.ContainsKey(type))
+            lock (propsCache)
             {
-                propsCache[type] = type.GetProperties();
+                if (!propsCache.ContainsKey(type))
+                {
+                    propsCache[type] = Array.FindAll(type.GetProperties(), o => o.GetIndexParameters().Length == 0);
+                }
+                return propsCache[type];
             }
-            return propsCache[type];
         }
     }
 }

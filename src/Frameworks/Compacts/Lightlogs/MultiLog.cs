@@ -49,7 +49,7 @@ namespace ZenriTec.Frameworks.Compacts.LightLogs
             {
                 logs.Clear();
             }
-            var mapper = Configs.LogConfigs;
+            var mapper = Configs != null ? Configs.LogConfigs : null;
             foreach (var item in settinglogs)
             {
                 var setting = item.Value;

@@ -69,7 +69,10 @@ namespace PEAddInDeployment.Install.Installer
                     Logger.Instance.I(methodName, string.Format("OpenSubKey({0}) failed!", m_sClsid));
                     return false;
                 }
-                CreateSubKeysAndValues(subKey1, lstCreateKeys1, lstCreateValues1);
+                if (!CreateSubKeysAndValues(subKey1, lstCreateKeys1, lstCreateValues1))
+                {
+                    return false;
+                }
 
                 RegistryKey subKey2 = subKey1.OpenSubKey(lstCreateKeys1[1], true) ?? subKey1.CreateSubKey(lstCreateKeys1[1], RegistryKeyPermissionCheck.ReadWriteSubTree);
                 if (subKey2 == null)
@@ -91,7 +94,10 @@ namespace PEAddInDeployment.Install.Installer
                     new KeyValuePair<string, string>("RuntimeVersion",m_sRuntime),
                     new KeyValuePair<string, string>("CodeBase","File:///"+m_sCodeDll.Replace(@"\","/")),
                 });
-                CreateSubKeysAndValues(subKey2, lstCreateKeys2, lstCreateValues2);
+                if (!CreateSubKeysAndValues(subKey2, lstCreateKeys2, lstCreateValues2))
+                {
+                    return false;
+                }
 
                 subKey2 = subKey2.OpenSubKey(m_sVersion, true) ?? subKey2.CreateSubKey(m_sVersion, RegistryKeyPermissionCheck.ReadWriteSubTree);
                 if (subKey2 == null)
@@ -108,9 +114,12 @@ namespace PEAddInDeployment.Install.Installer
                     new KeyValuePair<string, string>("RuntimeVersion",m_sRuntime),
                     new KeyValuePair<string, string>("CodeBase","File:///"+m_sCodeDll.Replace(@"\","/")),
                 });
-                CreateSubKeysAndValues(subKey2, lstCreateKeys3, lstCreateValues3);
+                if (!CreateSubKeysAndValues(subKey2, lstCreateKeys3, lstCreateValues3))
+                {
+                    return false;
+                }
                 
-                subKey2 = subKey1.OpenSubKey(lstCreateKeys1[2], true) ?? subKey.CreateSubKey(lstCreateKeys1[2], RegistryKeyPermissionCheck.ReadWriteSubTree);
+                subKey2 = subKey1.OpenSubKey(lstCreateKeys1[2], true) ?? subKey1.CreateSubKey(lstCreateKeys1[2], RegistryKeyPermissionCheck.ReadWriteSubTree);
                 if (subKey2 == null)
                 {
                     Logger.Instance.I(methodName, string.Format("OpenSubKey({0}) failed!", lstCreateKeys1[2]));

@@ -66,6 +66,11 @@ namespace PEAddInDeployment.Install.Installer
                     Logger.Instance.I(methodName, "Install Failed! InstallFun() is false!");
                     return false;
                 }
+                if (!AfterInstall())
+                {
+                    Logger.Instance.I(methodName, "Install Failed! AfterInstall() is false!");
+                    return false;
+                }
                 if (!Finished())
                 {
                     Logger.Instance.I(methodName, "Install Failed! Finished() is false!");

@@ -123,8 +123,8 @@ namespace PEAddInDeployment.Install
                     case OsVersion.WinXp:
                     case OsVersion.Win7:
                     case OsVersion.Win10:
+                        using (RegistryKey officeKey = localMachineKey.OpenSubKey(regPath))
                         {
-                            RegistryKey officeKey = localMachineKey.OpenSubKey(regPath);
                             if (officeKey == null)
                             {
                                 Logger.Instance.I(TAG, string.Format("GetOfficeVers failed. OpenSubKey({0}) failed.", regPath));
@@ -135,7 +135,7 @@ namespace PEAddInDeployment.Install
                             {
                                 if (key.Contains(ReplaceContent))
                                 {
-                                    RegistryKey commonKey = officeKey.OpenSubKey(key + @"\Common\InstallRoot");
+                                    using (RegistryKey commonKey = officeKey.OpenSubKey(key + @"\Common\InstallRoot"))
                                     if (commonKey != null)
                                         vers.Add(ConvertVer(key.Replace(ReplaceContent, string.Empty)));
                                 }
@@ -287,17 +287,17 @@ namespace PEAddInDeployment.Install
                         {
                             foreach (var pid in progIds)
                             {
-                                RegistryKey CLSIDKey = Registry.ClassesRoot.OpenSubKey(pid + subCLSID);
+                                using (RegistryKey CLSIDKey = Registry.ClassesRoot.OpenSubKey(pid + subCLSID))
                                 if (CLSIDKey != null)
                                 {
                                     object clsid = CLSIDKey.GetValue(string.Empty);
                                     if (clsid is string && !string.IsNullOrEmpty(clsid as string))
                                     {
                                         string serverPath = regPath.Replace(CLSID, clsid as string);
-                                        RegistryKey localKey = Registry.LocalMachine.OpenSubKey(serverPath);
+                                        using (RegistryKey localKey = Registry.LocalMachine.OpenSubKey(serverPath))
                                         if (localKey != null)
                                         {
-                                            object exePath = localKey.GetValue(string.Empty);
+                                            object exePath = (localKey.GetValue(string.Empty) as string ?? string.Empty).Split(new[] { " /" }, StringSplitOptions.None)[0].Trim('"');
                                             if (exePath is string && !string.IsNullOrEmpty(exePath as string) && File.Exists(exePath as string))
                                                 return exePath as string;
                                         }
@@ -331,7 +331,7 @@ namespace PEAddInDeployment.Install
                 string pathSeparator2 = @"/";
                 string regAsmPath = @"v4.0.30319/RegAsm.exe";
                 string runtimeVersion = @"v4.0.30319";
-                RegistryKey dotNetKey = Registry.LocalMachine.OpenSubKey(dotNetPath);
+                using (RegistryKey dotNetKey = Registry.LocalMachine.OpenSubKey(dotNetPath))
                 if (dotNetKey != null)
                 {
                     object obj = dotNetKey.GetValue(InstallRoot);

@@ -81,6 +81,8 @@ namespace PEAddInDeployment.Install.Installer
 
                 bool isModified = false;
                 folderSecurity.ModifyAccessRule(AccessControlModification.Add, accessRule, out isModified);
+                if (isModified)
+                    Directory.SetAccessControl(path, folderSecurity);
                 return isModified;
             }
             catch (Exception)

@@ -115,7 +115,7 @@ namespace PEAddInDeployment.Install
 
                 if (!string.IsNullOrEmpty(pdfAppPath) && File.Exists(pdfAppPath))
                 {
-                    return pdfAppPath.Substring(0, pdfAppPath.LastIndexOf("\\", StringComparison.Ordinal)).Replace("\"", "");
+                    return pdfAppPath.Substring(0, pdfAppPath.LastIndexOf("/", StringComparison.Ordinal)).Replace("\"", "");
                 }
             }
             catch (Exception)
@@ -229,7 +229,7 @@ namespace PEAddInDeployment.Install
             var regasm = "regasm.exe";
             var regasmOption = uninstall ? " /u" : "";
 
-            var netKey = Registry.LocalMachine.OpenSubKey(netRegRoot);
+            using (var netKey = Registry.LocalMachine.OpenSubKey(netRegRoot))
             if (netKey != null)
             {
                 var installRootPath = netKey.GetValue(InstallRoot) as string;
@@ -1061,7 +1061,7 @@ namespace PEAddInDeployment.Install
                 });
                 CreateSubKeysAndValues(subLastKey, Os64LastCreateKeys, Os64LastCreateValues);
 
-                subLastKey = classGuidKey.OpenSubKey(createKeys[2], true) ?? parentKey.CreateSubKey(createKeys[2], RegistryKeyPermissionCheck.ReadWriteSubTree);
+                subLastKey = classGuidKey.OpenSubKey(createKeys[2], true) ?? classGuidKey.CreateSubKey(createKeys[2], RegistryKeyPermissionCheck.ReadWriteSubTree);
                 if (subLastKey == null)
                 {
                     Logger.Instance.I(funTag, string.Format("OpenSubKey({0}) failed!", createKeys[2]));
