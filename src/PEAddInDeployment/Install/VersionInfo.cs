@@ -162,9 +162,9 @@ namespace PEAddInDeployment.Install
                     string charExcept = ".0";
                     if (int.TryParse(ver.Replace(charExcept, ""), out v) && v != 0)
                     {
-                        if (v >= 12 && v <= 16)
+                        if (v >= (int)OfficeVersion.Office2007 && v <= (int)OfficeVersion.Office2016)
                             return (OfficeVersion)v;
-                        else if (v > 16)
+                        else if (v > (int)OfficeVersion.Office2016)
                             return OfficeVersion.Office2016Next;
                     }
                 }
@@ -232,11 +232,11 @@ namespace PEAddInDeployment.Install
                     //IMAGE_FILE_MACHINE_I386    0x014c
                     //IMAGE_FILE_MACHINE_IA64    0x0200
                     // 判断文件是否可执行平台                
-                    if (file_machine == 0x8664)
+                    if (file_machine == (ushort)ImageFileMachine.AMD64)
                         ifm = ImageFileMachine.AMD64;
-                    else if (file_machine == 0x014c)
+                    else if (file_machine == (ushort)ImageFileMachine.I386)
                         ifm = ImageFileMachine.I386;
-                    else if (file_machine == 0x0200)
+                    else if (file_machine == (ushort)ImageFileMachine.IA64)
                         ifm = ImageFileMachine.IA64;
                     else { isSuccess = false; }
                 }
@@ -297,9 +297,9 @@ namespace PEAddInDeployment.Install
                                         using (RegistryKey localKey = Registry.LocalMachine.OpenSubKey(serverPath))
                                         if (localKey != null)
                                         {
-                                            object exePath = (localKey.GetValue(string.Empty) as string ?? string.Empty).Split(new[] { " /" }, StringSplitOptions.None)[0].Trim('"');
-                                            if (exePath is string && !string.IsNullOrEmpty(exePath as string) && File.Exists(exePath as string))
-                                                return exePath as string;
+                                            string exePath = (localKey.GetValue(string.Empty) as string ?? string.Empty).Split(new[] { " /" }, StringSplitOptions.None)[0].Trim('"');
+                                            if (!string.IsNullOrEmpty(exePath) && File.Exists(exePath))
+                                                return exePath;
                                         }
                                     }
                                 }
