@@ -365,8 +365,8 @@ namespace PEAddInDeployment.Install.Installer
                 List<string> processNamesNoExt = processNames.Select(o => Path.GetFileNameWithoutExtension(o).ToLower()).ToList();
                 foreach (string processNameNoExt in processNamesNoExt)
                 {
-                    Process[] processesIE = Process.GetProcessesByName(processNameNoExt);
-                    if (processesIE.Length > 0)
+                    Process[] processes = Process.GetProcessesByName(processNameNoExt);
+                    if (processes.Length > 0)
                     {
                         KillProcess(processNameNoExt);
                     }
@@ -476,16 +476,16 @@ namespace PEAddInDeployment.Install.Installer
                 {
                     return false;
                 }
-                string processNameNoExt = Path.GetFileNameWithoutExtension(processPath)+".exe";
-                string processNameNoExt0 = Path.ChangeExtension(processPath,".exe");
+                string processName = Path.GetFileNameWithoutExtension(processPath)+".exe";
+                string exePath = Path.ChangeExtension(processPath,".exe");
                 string cmdStr;
                 if (!isStart)
                 {
-                    cmdStr = @"taskkill /f /im """ + processNameNoExt + @"""";
+                    cmdStr = @"taskkill /f /im """ + processName + @"""";
                 }
                 else
                 {
-                    cmdStr = @"""" + processNameNoExt0 + @"""";
+                    cmdStr = @"""" + exePath + @"""";
                 }
                 
                 Process pro = new Process();
@@ -502,11 +502,8 @@ namespace PEAddInDeployment.Install.Installer
 
                 pro.StandardInput.AutoFlush = true;
 
-                string output = "";
                 pro.WaitForExit();
                 pro.Close();
-
-                outputInfo = output;
                 return true;
             }
             catch (Exception ex)
