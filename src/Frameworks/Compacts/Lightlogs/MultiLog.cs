@@ -49,7 +49,6 @@ namespace ZenriTec.Frameworks.Compacts.LightLogs
             {
                 logs.Clear();
             }
-            var mapper = Configs != null ? Configs.LogConfigs : null;
             foreach (var item in settinglogs)
             {
                 var setting = item.Value;
